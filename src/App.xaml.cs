@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WPFapp
+{
+    public partial class App : Application
+    {
+    }
+}
