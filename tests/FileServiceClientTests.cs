@@ -55,7 +55,8 @@ namespace WPFapp.Tests
         {
             byte[] content = new byte[200000];
             new Random(1).NextBytes(content);
-            string filePath = Path.Combine(Path.GetTempPath(), "上传测试.bin");
+            string fileName = "上传测试.bin";
+            string filePath = Path.Combine(Path.GetTempPath(), fileName);
             File.WriteAllBytes(filePath, content);
 
             using (Stream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
@@ -67,7 +68,7 @@ namespace WPFapp.Tests
             bool rs;
             string message;
             Stream receiveFileStream;
-            long fileLength = client.DownLoadFile("上传测试.bin", out rs, out message, out receiveFileStream);
+            long fileLength = client.DownLoadFile(fileName, out rs, out message, out receiveFileStream);
             MemoryStream received = new MemoryStream();
             receiveFileStream.CopyTo(received);
 
