@@ -45,6 +45,12 @@ namespace WPFapp
         /// <param name="e"></param>
         private void btnUpload_Click(object sender, RoutedEventArgs e)
         {
+            if (string.IsNullOrEmpty(txtFilePath.Text))
+            {
+                MessageBox.Show("请选择文件！");
+                return;
+            }
+
             using (Stream fileStream = new FileStream(txtFilePath.Text, FileMode.Open, FileAccess.Read))
             {
                 string msg;
@@ -96,17 +102,18 @@ namespace WPFapp
                     byte[] buffer = new byte[fileLength];
 
                     // FileMode.Create overwrites an earlier download with the same name.
-                    FileStream fs = new FileStream(filePath + fileName, FileMode.Create, FileAccess.Write);
-
-                    int length = 0;
-
-                    while ((length = receiveFileStream.Read(buffer, 0, buffer.Length)) > 0)
+                    using (FileStream fs = new FileStream(filePath + fileName, FileMode.Create, FileAccess.Write))
                     {
-                        fs.Write(buffer, 0, length);
-                    }
+                        int length = 0;
 
-                    fs.Flush();
-                    fs.Close();
+                        while ((length = receiveFileStream.Read(buffer, 0, buffer.Length)) > 0)
+                        {
+                            fs.Write(buffer, 0, length);
+                        }
+
+                        fs.Flush();
+                        fs.Close();
+                    }
 
                     MessageBox.Show("下载成功！");
                 }
